@@ -25,7 +25,6 @@ namespace JalraNo.Feedsource.Model.FileSystemEvents
 		{
 			lock (_sync)
 			{
-				folder.FolderItems.Clear();
 				_container.DeleteObject(folder);
 			}
 		}

@@ -1,7 +1,7 @@
 using System;
 using System.CodeDom.Compiler;
 using System.Collections.Generic;
-using System.Data.Objects.DataClasses;
+using System.Data.Entity.Core.Objects.DataClasses;
 using System.IO;
 using System.Linq;
 using System.Reflection;
