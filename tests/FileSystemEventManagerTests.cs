@@ -102,10 +102,10 @@ namespace JalraNo.Feedsource.Model.Tests
 
 		[Theory]
 		[InlineData("", true, "a.txt", true)]
-		[InlineData("*.tmp;thumbs.db", true, "a.txt", true)]
+		[InlineData("*.tmp;thumbs.db", true, "old.thumbs.db", true)]
 		[InlineData("*.tmp;thumbs.db", true, "THUMBS.DB", false)]
 		[InlineData("*.tmp;thumbs.db", false, "a.tmp", true)]
-		[InlineData("*.tmp;thumbs.db", false, "a.txt", false)]
+		[InlineData("*.tmp;thumbs.db", false, "a.tmp.txt", false)]
 		[InlineData("file?.txt", false, "file1.txt", true)]
 		[InlineData("file?.txt", false, "file10.txt", false)]
 		public void FilterIncludesOrExcludesItsMatches(string filter, bool filterExcludeMatches, string fileName, bool included)
