@@ -172,10 +172,11 @@ namespace System.ServiceModel
 			{
 				var operation = contract.GetMethod(reader.ReadString());
 				var args = operation.GetParameters().Select(parameter => PipeMessage.Read(reader, parameter.ParameterType)).ToArray();
+				var oneWay = PipeMessage.IsOneWay(operation);
 				try
 				{
 					var result = operation.Invoke(service, args);
-					if (!PipeMessage.IsOneWay(operation))
+					if (!oneWay)
 					{
 						writer.Write(true);
 						PipeMessage.Write(writer, operation.ReturnType, result);
@@ -183,7 +184,7 @@ namespace System.ServiceModel
 				}
 				catch (TargetInvocationException exception)
 				{
-					if (!PipeMessage.IsOneWay(operation))
+					if (!oneWay)
 					{
 						writer.Write(false);
 						writer.Write(exception.InnerException.Message);
