@@ -295,6 +295,10 @@ namespace JalraNo.Feedsource.Model
 					{
 						channel.Close(new TimeSpan(0, 0, 1));
 					}
+					else
+					{
+						channel.Abort();
+					}
 				}
 			}
 			catch (Exception exception)

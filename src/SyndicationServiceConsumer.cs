@@ -147,6 +147,7 @@ namespace JalraNo.Feedsource.Model
                 {
                     Log.Debug(e.Message);
                 }
+                throw;
             }
 
             catch (TimeoutException e)
@@ -155,6 +156,7 @@ namespace JalraNo.Feedsource.Model
                 {
                     Log.Debug(e.Message);
                 }
+                throw;
             }
         }
 
@@ -171,6 +173,7 @@ namespace JalraNo.Feedsource.Model
                 {
                     Log.Debug(e.Message);
                 }
+                throw;
             }
 
             catch (TimeoutException e)
@@ -179,6 +182,7 @@ namespace JalraNo.Feedsource.Model
                 {
                     Log.Debug(e.Message);
                 }
+                throw;
             }
         }
 

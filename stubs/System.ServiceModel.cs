@@ -244,6 +244,10 @@ namespace System.ServiceModel
 
 		public void Abort()
 		{
+			if (State == CommunicationState.Closed)
+			{
+				return;
+			}
 			Change(CommunicationState.Closing, Closing);
 			if (_pipe != null)
 			{

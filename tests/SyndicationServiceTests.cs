@@ -89,6 +89,7 @@ namespace JalraNo.Feedsource.Model.Tests
 				Assert.Null(consumer.GetFolder(Guid.NewGuid()));
 				Assert.False(consumer.IsLicenseValid());
 				Assert.Equal(DateTime.MinValue, consumer.GetLicenseExpiry());
+				Assert.Throws<CommunicationException>(() => consumer.UpdateFolder(new SyndicatedFolderWrapper(_root, false)));
 			}
 			Assert.True(watch.Elapsed < TimeSpan.FromSeconds(5));
 		}
