@@ -81,12 +81,10 @@ namespace JalraNo.Feedsource.Model.FileSystemEvents
 		{
 			get
 			{
-				List<Folder> folders;
 				lock (_sync)
 				{
-					folders = _container.Folders.ToList();
+					return _container.Folders.ToList();
 				}
-				return folders;
 			}
 		}
 
