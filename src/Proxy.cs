@@ -12,11 +12,11 @@ namespace JalraNo.Feedsource.Model
 	{
 		private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
-		#region ServiceProviderProxyEventArgs
+		#region ServiceProviderProxyEventHandler
 
 		public delegate void ServiceProviderProxyEventHandler(object sender, AsyncCompletedEventArgs e);
 
-		#endregion ServiceProviderProxyEventArgs
+		#endregion ServiceProviderProxyEventHandler
 
 		private readonly string _uri;
 		protected T Provider;
@@ -142,7 +142,7 @@ namespace JalraNo.Feedsource.Model
 			{
 				if (Log.IsErrorEnabled)
 				{
-					Log.Error(String.Format("ProxyChannelFactory<{0}> returned null", typeof(T).Name, _uri));
+					Log.Error(String.Format("ProxyChannelFactory<{0}> returned null", typeof(T).Name));
 				}
 			}
 		}
